@@ -1,0 +1,13 @@
+namespace net.calverex.packetqueen {
+	public enum UILanguage {
+		English,
+		Japanese
+	}
+
+	public enum UIStringID {
+		CONFIRM,
+		YES,
+		NO,
+		NOTICE
+	}
+}
