@@ -10,6 +10,7 @@ namespace net.calverex.packetqueen
 {
 	public class AppMain
 	{
+		public const string AppRootPath = "/Application";
 		static uint SpriteCapacity = 500;
 		static uint DrawHelperCapacity = 400;
 		static GraphicsContext GContext = new GraphicsContext();

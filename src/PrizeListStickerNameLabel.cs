@@ -172,7 +172,7 @@ namespace net.calverex.packetqueen
 		/// </summary>
 		public void SetLabelText(int id)
 		{
-			if(Game.Instance.Lang == GameLanguage.JA)
+			if(Game.Instance.Lang == Game.SystemLocale.Japanese)
 				this.Text = this.StickerDescriptionJa[id];
 			else{
 				this.Text = this.StickerDescriptionEn[id];

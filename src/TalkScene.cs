@@ -210,7 +210,7 @@ namespace net.calverex.packetqueen
 		public void LoadScenario(int id)
 		{
 			// Negative ids are clamped to 0 instead of failing.
-			id = Math.Max(id, 0);
+			id = System.Math.Max(id, 0);
 			CurrentScenarioID = id;
 			InternalLoadScenario();
 		}

@@ -9,12 +9,6 @@ using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Imaging;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
-using Sce.PlayStation.HighLevel.GameEngine2D.Base.Font;
-using Sce.PlayStation.HighLevel.GameEngine2D.Base.Graphics;
-using Sce.PlayStation.HighLevel.GameEngine2D.Base.Input2;
-using Sce.PlayStation.HighLevel.GameEngine2D.Collision;
-using Sce.PlayStation.HighLevel.GameEngine2D.Component;
-using Sce.PlayStation.HighLevel.GameEngine2D.Shape;
 using Sce.PlayStation.HighLevel.UI;
 using System.Diagnostics;
 namespace net.calverex.packetqueen
@@ -46,7 +40,7 @@ namespace net.calverex.packetqueen
         /// <summary>
         /// パッドが何も入力されていないか判定する
         /// </summary>
-        public static bool PadIsFree(GamePadData pad)
+        public static bool PadIsFree(Input2.GamePadData pad)
         {
             // 十字キーとボタン
             if (pad.Up.Down || pad.Right.Down || pad.Down.Down || pad.Left.Down
