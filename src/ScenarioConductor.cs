@@ -189,6 +189,7 @@ namespace net.calverex.packetqueen {
               // Tags are queued in the order they appear. The text around them is appended to
               // CurrentText at once, not at the tag's position.
               CommandQueue.Enqueue(elmstr);
+              elmstr = "";
             } else {
               elmstr += ch;
             }

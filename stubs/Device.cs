@@ -1,7 +1,7 @@
 // Stand-in for the console runtime's device (pad, touch screen and screen), which nothing here
 // serves. Standard input is the pad and the touch screen, one command a line, read a frame at a
 // time by SystemEvents.CheckEvents; the screen is printed as text by the "screen" command.
-//   wait N | press B [B ...] | hold B N | tap X Y | flick X1 Y1 X2 Y2 | until SCENE | screen
+//   wait N | press B [B ...] | hold B [B ...] N | tap X Y | flick X1 Y1 X2 Y2 | until SCENE | screen
 using System;
 using System.Collections.Generic;
 using Sce.PlayStation.HighLevel.GameEngine2D;
@@ -99,7 +99,7 @@ namespace Sce.PlayStation.Core.Environment
 						Steps.Enqueue(new Step());
 						break;
 					case "hold":
-						Repeat(new Step { Buttons = Mask(w, 1, 2) }, int.Parse(w[2]));
+						Repeat(new Step { Buttons = Mask(w, 1, w.Length - 1) }, int.Parse(w[w.Length - 1]));
 						Steps.Enqueue(new Step());
 						break;
 					case "tap":
@@ -158,7 +158,7 @@ namespace Sce.PlayStation.Core.Environment
 		/// <summary>
 		/// The frame and the current scene, then the visible texts in drawing order (the 2D
 		/// scene's labels, then the UI's labels and buttons with their rectangles), then the
-		/// visible sprites by image file with a count each.
+		/// visible sprites and UI images by image file with a count each.
 		/// </summary>
 		static void PrintScreen()
 		{
@@ -173,10 +173,13 @@ namespace Sce.PlayStation.Core.Environment
 			foreach (UI.PlacedWidget p in UI.UISystem.VisibleWidgets()) {
 				var label = p.Widget as UI.Label;
 				var button = p.Widget as UI.Button;
+				var image = p.Widget as UI.ImageBox;
 				if (label != null && !string.IsNullOrEmpty(label.Text)) {
 					Console.WriteLine("text " + Escape(label.Text));
 				} else if (button != null) {
 					Console.WriteLine("button {0},{1} {2}x{3} {4}", (int)p.X, (int)p.Y, (int)button.Width, (int)button.Height, Escape(button.Text ?? ""));
+				} else if (image != null && image.Image != null) {
+					Count(image.Image.FileName, sprites, counts);
 				}
 			}
 			foreach (string name in sprites) {
@@ -196,16 +199,21 @@ namespace Sce.PlayStation.Core.Environment
 			} else if (sprite != null) {
 				var list = node.Parent as SpriteList;
 				TextureInfo info = sprite.TextureInfo ?? (list != null ? list.TextureInfo : null);
-				string name = info == null ? "-" : System.IO.Path.GetFileName(info.Texture.FileName);
-				if (!counts.ContainsKey(name)) {
-					sprites.Add(name);
-					counts[name] = 0;
-				}
-				counts[name]++;
+				Count(info == null ? "-" : info.Texture.FileName, sprites, counts);
 			}
 			foreach (Node child in node.Children) {
 				PrintNode(child, sprites, counts);
 			}
+		}
+
+		static void Count(string file, List<string> sprites, Dictionary<string, int> counts)
+		{
+			string name = System.IO.Path.GetFileName(file);
+			if (!counts.ContainsKey(name)) {
+				sprites.Add(name);
+				counts[name] = 0;
+			}
+			counts[name]++;
 		}
 
 		static string Escape(string text)

@@ -2,6 +2,7 @@
 // Nothing is drawn: a texture only knows its file and the pixel size read from the PNG header.
 using System;
 using System.IO;
+using System.Threading;
 
 namespace Sce.PlayStation.Core.Graphics
 {
@@ -14,9 +15,14 @@ namespace Sce.PlayStation.Core.Graphics
 			ClearColor = color;
 		}
 
-		/// <summary>The device shows nothing, so a swap has nothing to present.</summary>
+		/// <summary>
+		/// Nothing is presented, but like a display's refresh a swap waits: for a millisecond, so
+		/// that the game's own real-time waits (its loading thread, BGM fades) take a bounded
+		/// number of frames while its frames of 1/60 s still run many times faster than real time.
+		/// </summary>
 		public void SwapBuffers()
 		{
+			Thread.Sleep(1);
 		}
 
 		public void Dispose()
