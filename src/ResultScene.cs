@@ -195,6 +195,7 @@ namespace net.calverex.packetqueen
             }
             StickerSpriteList.Clear();
 			RemoveAllChildren(true);
+            SceneEnabled = false;
         }
 
         float GetLabelLeftPosition(Label obj)
