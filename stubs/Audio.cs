@@ -15,8 +15,7 @@ namespace Sce.PlayStation.Core.Audio
 
 	public enum SoundStatus
 	{
-		Stopped,
-		Playing
+		Stopped
 	}
 
 	public class Bgm : IDisposable

@@ -56,10 +56,10 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D.Base
 
 	public struct Bounds2
 	{
-		public Vector2 Min;
-		public Vector2 Max;
+		internal Vector2 Min;
+		internal Vector2 Max;
 
-		public Bounds2(Vector2 min, Vector2 max)
+		internal Bounds2(Vector2 min, Vector2 max)
 		{
 			Min = min;
 			Max = max;
@@ -74,7 +74,6 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D.Base
 		{
 			public bool Down;
 			public bool Press;
-			public bool Release;
 		}
 
 		public struct GamePadData
@@ -106,7 +105,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D.Base
 			{
 				bool now = (Device.Buttons & (1u << bit)) != 0;
 				bool before = (Device.PrevButtons & (1u << bit)) != 0;
-				return new ButtonState { Down = now, Press = now && !before, Release = !now && before };
+				return new ButtonState { Down = now, Press = now && !before };
 			}
 		}
 

@@ -1,7 +1,5 @@
 // Stand-in for the console SDK's Sce.PlayStation.Core maths types, which no registry serves.
 // Only the members that src/ calls.
-using System;
-
 namespace Sce.PlayStation.Core
 {
 	public struct Vector2
@@ -15,7 +13,6 @@ namespace Sce.PlayStation.Core
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.X + b.X, a.Y + b.Y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.X - b.X, a.Y - b.Y); }
 		public static Vector2 operator *(Vector2 a, float s) { return new Vector2(a.X * s, a.Y * s); }
-		public override string ToString() { return string.Format("({0}, {1})", X, Y); }
 	}
 
 	public struct Vector4

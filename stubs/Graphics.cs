@@ -6,7 +6,7 @@ using System.Threading;
 
 namespace Sce.PlayStation.Core.Graphics
 {
-	public class GraphicsContext : IDisposable
+	public class GraphicsContext
 	{
 		internal Vector4 ClearColor;
 
@@ -23,10 +23,6 @@ namespace Sce.PlayStation.Core.Graphics
 		public void SwapBuffers()
 		{
 			Thread.Sleep(1);
-		}
-
-		public void Dispose()
-		{
 		}
 	}
 

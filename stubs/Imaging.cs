@@ -15,7 +15,7 @@ namespace Sce.PlayStation.Core.Imaging
 		Bold
 	}
 
-	public class Font : System.IDisposable
+	public class Font
 	{
 		internal string FileName;
 		internal int Size;
@@ -35,10 +35,6 @@ namespace Sce.PlayStation.Core.Imaging
 		{
 			Size = size;
 			Style = style;
-		}
-
-		public void Dispose()
-		{
 		}
 	}
 }

@@ -8,7 +8,7 @@ namespace Sce.PlayStation.Core.Input
 	public struct GamePadData
 	{
 		/// <summary>Buttons held this frame, one bit each in the order of Device.ButtonNames.</summary>
-		public uint Buttons;
+		internal uint Buttons;
 	}
 
 	public static class GamePad
@@ -29,9 +29,9 @@ namespace Sce.PlayStation.Core.Input
 	/// <summary>One finger, in screen pixels from the top left corner.</summary>
 	public struct TouchData
 	{
-		public TouchStatus Status;
-		public float X;
-		public float Y;
+		internal TouchStatus Status;
+		internal float X;
+		internal float Y;
 	}
 
 	public static class Touch

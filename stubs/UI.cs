@@ -23,7 +23,7 @@ namespace Sce.PlayStation.HighLevel.UI
 
 	public struct UIColor
 	{
-		public float R, G, B, A;
+		internal float R, G, B, A;
 
 		public UIColor(float r, float g, float b, float a)
 		{
@@ -33,7 +33,7 @@ namespace Sce.PlayStation.HighLevel.UI
 
 	public struct ImageRect
 	{
-		public int X, Y, Width, Height;
+		internal int X, Y, Width, Height;
 
 		public ImageRect(int x, int y, int width, int height)
 		{
@@ -43,7 +43,7 @@ namespace Sce.PlayStation.HighLevel.UI
 
 	public struct NinePatchMargin
 	{
-		public int Left, Top, Right, Bottom;
+		internal int Left, Top, Right, Bottom;
 
 		public NinePatchMargin(int left, int top, int right, int bottom)
 		{
