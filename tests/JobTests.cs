@@ -93,10 +93,11 @@ namespace Tests
 		public void StagePlaysUntilTimeUp()
 		{
 			DeleteSave();
-			var run = Start(ToStage + "wait 300\nscreen\npress triangle\nwait 2\nscreen\npress start\nwait 2\nscreen\nwait 120\nscreen\npress start\nwait 2\nscreen\n"
+			var run = Start(ToStage + "wait 300\nscreen\npress triangle\nwait 2\nscreen\npress start\nwait 2\nscreen\nwait 120\nscreen\nflick 600 300 300 300\nwait 2\nscreen\n"
 				+ Repeat(20, "press up", "wait 28") + "screen\nuntil ResultScene\n");
 			var s = run.Screens;
 			Assert.Contains("sprite packets.png", string.Join("\n", s[0]));
+			Assert.True(int.Parse(s[0].First(l => l.StartsWith("sprite pc_invalid.png x")).Substring(23)) >= 5);
 			int timer = Number(s[0], 2);
 			Assert.InRange(timer, 80, 90);
 			Assert.Contains("sound /Application/voices/v_timeext.wav", run.Lines);
