@@ -214,7 +214,7 @@ namespace Tests
 		{
 			DeleteSave();
 			var run = StartWithFirstScenario("[jump id=\"9\"]\n", "until TitleScene\npress start\npress circle\nuntil TalkScene\nwait 200\nscreen\npress circle\nuntil EndRollScene\n"
-				+ "until TitleScene\nscreen\n".Insert(0, Repeat(40, "screen", "wait 300")));
+				+ Repeat(40, "screen", "wait 300") + "until TitleScene\nscreen\n");
 			var s = run.Screens;
 			Assert.Contains("text You have cleared every stage. Thank you, Juno.", s[0]);
 			var texts = s.Where(screen => screen[0].EndsWith(" EndRollScene")).SelectMany(screen => screen).ToList();
