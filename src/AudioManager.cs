@@ -20,6 +20,7 @@ namespace net.calverex.packetqueen
 		Queue<BgmPlayer> BgmPlayerDisposeQueue = new Queue<BgmPlayer>();
 		List<SoundPlayer> SoundPlayerList = new List<SoundPlayer>();
 		Queue<Sound> SoundDisposeQueue = new Queue<Sound>();
+		Dictionary<SoundPlayer, Sound> SoundOfPlayer = new Dictionary<SoundPlayer, Sound>();
 		Queue<SoundPlayer> SoundPlayerDisposeQueue = new Queue<SoundPlayer>();
         Queue<Sound> VoiceQueue = new Queue<Sound>();
         Queue<SoundPlayer> VoicePlayerQueue = new Queue<SoundPlayer>();
@@ -62,8 +63,10 @@ namespace net.calverex.packetqueen
 			// most one BGM is alive at once.
 			DisposeUsedBgmPlayer();
 
-			// The fade works on this copy, so the user-set BgmVolume stays as it was.
+			// The fade works on this copy, so the user-set BgmVolume stays as it was; a fade of the
+			// previous track ends here.
 			InternalBgmVolume = BgmVolume;
+			IsFadingBgm = false;
 			
 			Bgm bgm = new Bgm(path);
 			Player = bgm.CreatePlayer();
@@ -131,7 +134,7 @@ namespace net.calverex.packetqueen
 			SoundPlayer player = se.CreatePlayer();
 			player.Play();
 			SoundPlayerList.Add(player);
-			SoundDisposeQueue.Enqueue(se);
+			SoundOfPlayer.Add(player, se);
 		}
 
         /// <summary>
@@ -185,12 +188,14 @@ namespace net.calverex.packetqueen
                 SoundPlayer disposeSePlayer = SoundPlayerDisposeQueue.Dequeue();
                 disposeSePlayer.Dispose();
 				SoundPlayerList.Remove(disposeSePlayer);
+				SoundOfPlayer.Remove(disposeSePlayer);
 			}
 			for (int i = 0; i < SoundPlayerList.Count; i++)
 			{
 				if (SoundPlayerList[i].Status == SoundStatus.Stopped)
 				{
 					SoundPlayerDisposeQueue.Enqueue(SoundPlayerList[i]);
+					SoundDisposeQueue.Enqueue(SoundOfPlayer[SoundPlayerList[i]]);
 				}
 			}
 		}

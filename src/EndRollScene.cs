@@ -153,6 +153,7 @@ namespace net.calverex.packetqueen {
 			BgPacketSpriteList.RemoveAllChildren(true);
 			RemoveAllChildren(true);
 			BgPackets.Clear();
+			TitleTexture.Dispose();
 			BgTexture.Dispose();
 			JunoTexture.Dispose();
 

@@ -75,7 +75,7 @@ namespace net.calverex.packetqueen {
 		}
 
 		public void HideLogo () {
-			
+			Logo.Visible = false;
 			LoadIndicator.Visible = false;
 		}
 	}

@@ -157,8 +157,8 @@ namespace net.calverex.packetqueen {
 			}
 
 			Pages.Clear();
-			// The Assets list is never filled in this class; assets that are created are released
-			// by field below.
+			// The Assets list holds the character images; the other assets are released by field
+			// below.
 			for(int i = 0; i < Assets.Count; ++i) {
 				Assets[i].UnloadFromCache();
 				Assets[i].Dispose();
@@ -414,9 +414,9 @@ namespace net.calverex.packetqueen {
 				description = NewDocument(CharacterDescription[id]);
 				imagePath = string.Format(CharacterImageFormat, id);
 			}
-			// The per-character ImageAsset is neither kept in a field nor added to Assets, so
-			// FinishScene does not dispose it.
+			// The per-character ImageAsset goes into Assets, which FinishScene disposes.
 			image = new ImageAsset(imagePath);
+			Assets.Add(image);
 			Vector2 titlePos = Utility.GetScaledPosition(new Vector2(390.0f, 85.0f));
 			Vector2 desPos   = Utility.GetScaledPosition(new Vector2(390.0f, 165.0f));
 			Vector2 imageSize = Utility.GetScaledSize(new Vector2((float)image.Width,(float)image.Height));

@@ -151,8 +151,6 @@ namespace net.calverex.packetqueen
 		
 		public void FinishScene()
 		{
-			UISystem.PopScene();
-			
 			//disposal frame
 			for (int l = 0; l < FrameLines; l++) {
 				MainPanel.RemoveChild(PrizeFrame[l]);

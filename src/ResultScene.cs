@@ -256,10 +256,9 @@ namespace net.calverex.packetqueen
                     Stamp.TileIndex2D = TilePosition;
                     Stamp.Visible = true;
                     
+                    Timer.Start();
                     long time = Timer.ElapsedMilliseconds;
                     ProcessPrize();
-                    // Timer is never started in this class, so both readings may be zero unless it
-                    // is started elsewhere.
                     System.Console.WriteLine(string.Format("Last image loading time: {0}ms.", Timer.ElapsedMilliseconds - time));
                 break;
                 case 6:

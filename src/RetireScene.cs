@@ -59,15 +59,15 @@ namespace net.calverex.packetqueen
             
             // すべてのボタンで飛ばせる
             var gdata = Input2.GamePad0;
-            // Press fires only on the frame a button goes down, so a button still held from the
-            // last scene does not skip this screen.
+            // Press fires only on the frame a button or touch goes down, so one still held from
+            // the last scene does not skip this screen.
             if(gdata.Circle.Press || gdata.Cross.Press || gdata.Square.Press || gdata.Triangle.Press)
             {
                 GoToTitle();
             }
             
             // タップでも可
-            if(Input2.Touch00.Down)
+            if(Input2.Touch00.Press)
             {
                 GoToTitle();
             }

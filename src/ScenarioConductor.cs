@@ -103,7 +103,7 @@ namespace net.calverex.packetqueen {
           SkipToStage();
         } else {
           var pk = Input2.Touch00;
-          if (pk.Down) {
+          if (pk.Press) {
             var localpos = Utility.GetTouchPositionOnScreenSize(pk.Pos);
             // The bounds checks are strict, so a touch exactly on the button's edge counts as
             // advancing, not skipping.
@@ -133,8 +133,8 @@ namespace net.calverex.packetqueen {
           if (ParseTag(CommandQueue.Dequeue())) {
             ProcessToPausePoint();
           }
-        } else if (CurrentText != "") {
-          IsWriting = true;
+        } else if (CurrentText != "" && LineCursor >= LineBuffer.Count) {
+          OnPause();
           return;
         } else {
           ProcessToPausePoint();
@@ -516,7 +516,7 @@ namespace net.calverex.packetqueen {
 
   /// <summary>
   /// Wraps a single sprite. The members read as zero and the setters do nothing while no image has
-  /// been loaded.
+  /// been loaded or after it is unloaded.
   /// </summary>
   public class ScenarioImage : Node {
     private SpriteUV Face;
@@ -552,7 +552,11 @@ namespace net.calverex.packetqueen {
     }
 
     public void UnloadImage() {
+      if (Face == null) {
+        return;
+      }
       RemoveChild(Face, true);
+      Face = null;
     }
 
     public void SetPosition( float x, float y ) {
@@ -570,6 +574,9 @@ namespace net.calverex.packetqueen {
     }
 
     public void Move( float x, float y, float t ) {
+      if (Face == null) {
+        return;
+      }
       Face.RunAction(new MoveTo(new Vector2(x, y), t));
     }
   }

@@ -108,15 +108,15 @@ namespace net.calverex.packetqueen
 			}
 			float x = Position.X + HorizontalMoveSpeed * dt;
 			float y = Position.Y + VerticalMoveSpeed * dt;
-			// The speed flips once the next position is out of bounds, but that position is still
-			// applied, so the piece can overshoot by one frame's step.
+			// Once the next position is out of bounds the speed turns back towards the inside, but
+			// that position is still applied, so the piece can overshoot by one frame's step.
 			if (x > LastPosition.X || x < MinPosition.X)
 			{
-				HorizontalMoveSpeed *= -1;
+				HorizontalMoveSpeed = FMath.Abs(HorizontalMoveSpeed) * (x > LastPosition.X ? -1 : 1);
 			}
 			if (y > LastPosition.Y || y < MinPosition.Y)
 			{
-				VerticalMoveSpeed*= -1;
+				VerticalMoveSpeed = FMath.Abs(VerticalMoveSpeed) * (y > LastPosition.Y ? -1 : 1);
 			}
 			Position = new Vector2(x, y);
 		}

@@ -212,6 +212,7 @@ namespace net.calverex.packetqueen
 				if (gamePad.Start.Press || gamePad.Circle.Press || gamePad.Cross.Press)
 				{
 					ShowTitleMenu();
+					return true;
 				}
 				else if (gamePad.L.Down && gamePad.Square.Down && gamePad.Left.Down)
 				{
@@ -220,9 +221,6 @@ namespace net.calverex.packetqueen
 			}
 			else if (TitlePhase == 1)
 			{
-				// Confirm does not return true, so a touch in the same frame is still tested
-				// afterwards; IsBusy set by the GoTo call does not stop that until the next
-				// Update.
 				if (gamePad.Start.Press || gamePad.Circle.Press || gamePad.Cross.Press)
 				{
 					switch(CursorAt)
@@ -241,6 +239,7 @@ namespace net.calverex.packetqueen
 							break;
 
 					}
+					return true;
 				}
 				else if (gamePad.Select.Press || gamePad.Down.Press)
 				{

@@ -75,7 +75,8 @@ namespace Tests
 		{
 			DeleteSave();
 			const string line = "Pass me the packets of the colour I ask for. Send the rest up, or down onto the tray.";
-			var run = Start("until TitleScene\npress start\npress circle\nuntil TalkScene\nwait 80\nscreen\nwait 200\nscreen\npress circle\nuntil GameScene\nscreen\n");
+			// A finger put down as the line ends typing and held as it stops does not go on.
+			var run = Start("until TitleScene\npress start\npress circle\nuntil TalkScene\nwait 80\nscreen\nwait 73\nflick 100 300 100 310\nwait 30\nscreen\npress circle\nuntil GameScene\nscreen\n");
 			var typing = run.Screens[0].First(l => l.StartsWith("text ") && l != "text Rachel").Substring(5);
 			Assert.StartsWith(typing, line);
 			Assert.True(typing.Length < line.Length);
@@ -161,7 +162,10 @@ namespace Tests
 		public void RetryNoShowsGameOverThenAnyButtonReturnsToTitle()
 		{
 			DeleteSave();
-			var run = Start(ToStage + FillNoise + "until ResultScene\nwait 700\npress circle\nwait 30\ntap 347 344\nuntil RetireScene\nwait 10\nscreen\npress cross\nuntil TitleScene\nscreen\n");
+			// A finger put down before the game-over screen comes in (120 frames after No) and held as
+			// it does, does not skip it.
+			var run = Start(ToStage + FillNoise + "until ResultScene\nwait 700\npress circle\nwait 30\ntap 347 344\nwait 119\nflick 100 100 100 120\nwait 20\nscreen\npress cross\nuntil TitleScene\nscreen\n");
+			Assert.Contains("RetireScene", run.Screens[0][0]);
 			Assert.Contains("sprite bg_gameover.png x1", run.Screens[0]);
 			Assert.Contains("bgm /Application/audio/gameover.mp3", run.Lines);
 			Assert.Contains("TitleScene", run.Screens[1][0]);

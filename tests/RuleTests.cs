@@ -104,6 +104,23 @@ namespace Tests
 		}
 	}
 
+	public class AudioManagerTests
+	{
+		[Fact]
+		public void ANewTrackEndsTheFadeOfTheTrackBefore()
+		{
+			var audio = new AudioManager();
+			audio.Initialize();
+			audio.PlayNewBgm("/Application/audio/stage_clear.mp3", false);
+			audio.FadeOutBgm(0.001f);
+			audio.PlayNewBgm("/Application/audio/stage1_gapless.mp3");
+			System.Threading.Thread.Sleep(20);
+			audio.Update();
+			Assert.False(audio.IsFadingBgm);
+			Assert.Equal(1f, audio.InternalBgmVolume);
+		}
+	}
+
 	[Collection("game")]
 	public class GameRuleTests
 	{

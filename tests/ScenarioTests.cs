@@ -69,6 +69,15 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TextOnLinesWithoutTagsIsGatheredUpToThePause()
+		{
+			Play("[blname name=\"Juno\"]\nHello, \nthere[p]\n");
+			Ticks(20);
+			Assert.Equal("Hello, there", Conductor.TextPanel.Text);
+			Assert.True(Conductor.IsPausing);
+		}
+
+		[Fact]
 		public void WaitHoldsTheScenarioForItsMilliseconds()
 		{
 			Play("[wait time=\"500\"]\n[blname name=\"Juno\"]Hi[p]\n");
@@ -156,6 +165,7 @@ namespace Tests
 			Conductor.PrintNextLine();
 			Ticks(2);
 			Assert.Empty(image.Children);
+			Assert.Equal(0f, image.Width);
 		}
 	}
 }
