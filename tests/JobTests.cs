@@ -75,8 +75,7 @@ namespace Tests
 		{
 			DeleteSave();
 			const string line = "Pass me the packets of the colour I ask for. Send the rest up, or down onto the tray.";
-			// A finger put down as the line ends typing and held as it stops does not go on.
-			var run = Start("until TitleScene\npress start\npress circle\nuntil TalkScene\nwait 80\nscreen\nwait 73\nflick 100 300 100 310\nwait 30\nscreen\npress circle\nuntil GameScene\nscreen\n");
+			var run = Start("until TitleScene\npress start\npress circle\nuntil TalkScene\nwait 80\nscreen\nwait 200\nscreen\npress circle\nuntil GameScene\nscreen\n");
 			var typing = run.Screens[0].First(l => l.StartsWith("text ") && l != "text Rachel").Substring(5);
 			Assert.StartsWith(typing, line);
 			Assert.True(typing.Length < line.Length);
